@@ -57,9 +57,17 @@ namespace FirmwareUpdate.Tests {
 
         [Fact]
         public void Open_and_close_rs232() {
-            using (new PtyPair(Port)) {
+            using (PtyPair pty = new PtyPair(Port))
+            using (PtyPair usb = new PtyPair(FtdiPort)) {
                 ComV3 com = OpenRS232(1000000);
                 Assert.Equal(ComV3.E_OpenState.Open, com.openState);
+                Assert.Equal(1, pty.NearHeld());
+                // Opening a port of the other kind on the same object releases the one it holds.
+                Assert.Equal(0, com.Open(new ComConnectV3 {
+                    Name = "USB: muDMS 12", ConnectString = "muDMS 12", comType = ComUtilV3.eComTypes.FTDI }));
+                Assert.Equal(0, pty.NearHeld());
+                Assert.Equal(0, com.Open(new ComConnectV3 { Name = "COM: " + Port, ConnectString = Port }));
+                Assert.Equal(0, usb.NearHeld());
                 com.Close();
                 Assert.Equal(ComV3.E_OpenState.Closed, com.openState);
             }

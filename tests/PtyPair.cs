@@ -3,7 +3,10 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -13,9 +16,11 @@ namespace FirmwareUpdate.Tests {
     /// </summary>
     sealed class PtyPair : IDisposable {
         readonly Process socat;
+        readonly string near;
         public readonly SerialPort Far;
 
         public PtyPair(string near) {
+            this.near = near;
             string far = "/tmp/far-" + Path.GetFileName(near);
             File.Delete(near);
             File.Delete(far);
@@ -30,6 +35,23 @@ namespace FirmwareUpdate.Tests {
             for (int n = 0; n < count;)
                 n += Far.Read(b, n, count - n);
             return b;
+        }
+
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buf, int size);
+
+        static string ReadLink(string path) {
+            byte[] b = new byte[256];
+            int n = readlink(path, b, b.Length);
+            return n < 0 ? null : Encoding.ASCII.GetString(b, 0, n);
+        }
+
+        /// <summary>
+        /// How many of this process's open files are the pty that the program opens.
+        /// </summary>
+        public int NearHeld() {
+            string pty = ReadLink(near);
+            return Directory.GetFiles("/proc/self/fd").Count(fd => ReadLink(fd) == pty);
         }
 
         public void Dispose() {

@@ -27,8 +27,7 @@ namespace FirmwareUpdate {
         }
 
         private void btnOpen_Click(object sender, EventArgs e) {
-            com.Connect = new ComConnectV3(cmbCom);
-            com.Open(ComUtilV3.cmbGetBPS(cmbBPS));
+            com.Open(new ComConnectV3(cmbCom) { BPS = ComUtilV3.cmbGetBPS(cmbBPS) });
             ShowState();
         }
 

@@ -514,6 +514,7 @@ namespace SelleLin {
             return 0;
         }
         public int Open(ComConnectV3 connect) {
+            Close();    // before Copy, so the port of the old type is the one closed
             Connect.Copy(connect);
             return Open();
         }
