@@ -29,8 +29,7 @@ namespace SelleLin {
         public static bool ScanInProgress = false;
 
         /// <summary>
-        /// Sends a fixed byte and text sequence ending in "/reboot". The order of the writes is
-        /// kept as given.
+        /// Sends a fixed byte and text sequence ending in "/reboot".
         /// </summary>
         public static void RebootTest(ComV3 com) {
              com.Write(new byte[] {0x7f,0x7f});      //break char
@@ -627,8 +626,8 @@ namespace SelleLin {
             return rtn;
         }
         /// <summary>
-        /// Returns 1 unless the port is open or the write fails, else 0. A short FTDI write is only
-        /// logged and still returns 0.
+        /// Returns 1 when the port is not open or the write fails, else 0. A short FTDI write is
+        /// only logged and still returns 0.
         /// </summary>
         public int Write(byte[] data) {
             if (openState != E_OpenState.Open) return 1;

@@ -4,8 +4,7 @@ namespace FirmwareUpdate.Properties {
     /// </summary>
     // 此類別是自動產生的，您不應修改
     // 這個檔案。若要加入或移除成員，請編輯您的 .ResX 檔，
-    // 然後重新執行 ResGen，即可重新產生此檔案
-    // (位於 Visual Studio 中的 [工具] -> [選項] -> [文字編輯器] -> [C#])，
+    // 然後重新執行 ResGen，即可重新產生此檔案，
     // 或建置 VS 應用程式。
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -42,7 +41,7 @@ namespace FirmwareUpdate.Properties {
         /// <summary>
         ///   覆寫目前執行緒的 CurrentUICulture 屬性，對
         ///   使用這個強類型資源類別的所有資源查閱執行
-        ///   究竟。
+        ///   覆寫。
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
