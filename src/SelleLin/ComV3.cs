@@ -76,8 +76,6 @@ namespace SelleLin {
             FTDI ftdi = new FTDI();
             uint ftdiDeviceCount = 0;
 
-            List<FTDI.FT_DEVICE_INFO_NODE> nodelist = new List<FTDI.FT_DEVICE_INFO_NODE>();
-
             ftdi.GetNumberOfDevices(ref ftdiDeviceCount);
 
             FTDI.FT_DEVICE_INFO_NODE[] ftdiDeviceList = new FTDI.FT_DEVICE_INFO_NODE[ftdiDeviceCount];
@@ -120,8 +118,7 @@ namespace SelleLin {
         public static int cmbGetBPS(ComboBox cmb) {
             if (cmb.SelectedIndex < 0)
                 return 19200;
-            int cmbBPS = (int)cmb.SelectedItem;
-            return cmbBPS;
+            return (int)cmb.SelectedItem;
         }
         /// <summary>
         /// The flag makes a second call return at once while a scan runs. UI changes happen on the
@@ -246,16 +243,16 @@ namespace SelleLin {
                 // Checks the slot two ahead of RXi. Example: RXi=10 and RXm=12 means the write
                 // goes to 11, and RXm moves to 13, dropping one old byte. This keeps RXm from ever
                 // equalling RXi while data is unread.
-                int RXiMinus1 = RXi + 2;
-                if (RXiMinus1 > cirMaxIndex)
-                    RXiMinus1 -= cirBufSize;
+                int RXiPlus2 = RXi + 2;
+                if (RXiPlus2 > cirMaxIndex)
+                    RXiPlus2 -= cirBufSize;
 
-                if (RXiMinus1 == RXm) {
+                if (RXiPlus2 == RXm) {
                     RXm++;                  //delete oldest
                     if (RXm > cirMaxIndex)
                         RXm -= cirBufSize;
                 }
-                if (RXiMinus1 == RXm2) {    //delete oldest of q2
+                if (RXiPlus2 == RXm2) {    //delete oldest of q2
                     RXm2++; 
                     if(RXm2 > cirMaxIndex)
                         RXm2 -= cirBufSize; //rollover
@@ -557,9 +554,7 @@ namespace SelleLin {
         public int Write(string str) => Write(clsUtil2.enc.GetBytes(str));
         public int WriteLn(string str) => Write(str + "\n");
         public int Write(byte b) {
-            byte[] bA = new byte[1];
-            bA[0] = b;
-            return Write(bA);
+            return Write(new byte[] { b });
         }
 
         public static void cmbInit_Epace(ComboBox cmb, E_Pace def = E_Pace.none) {
@@ -584,8 +579,7 @@ namespace SelleLin {
             if (data.Length == 0) return 0;
             switch (pace) {
                 case E_Pace.none:
-                    if (pace == E_Pace.none) return Write(data);
-                    break;
+                    return Write(data);
                 case E_Pace.ALL:
                     while (true) {
                         rtn = Write(data[cnt++]);
@@ -668,8 +662,7 @@ namespace SelleLin {
             for (int cnt = 0; cnt < count; cnt++) {
                 b[cnt] = cirByteRx.Deque(Qnum);
             }
-            string st = clsUtil2.enc.GetString(b);
-            return st;
+            return clsUtil2.enc.GetString(b);
         }
         /// <summary>
         /// Always reads from queue 1. Returns true only when the whole buffer was filled before the
